@@ -1,0 +1,9 @@
+using GSN.Mail.Messages;
+
+namespace GSN.Mail
+{
+    interface IMailManager
+    {
+        Message[] getData();
+    }
+}

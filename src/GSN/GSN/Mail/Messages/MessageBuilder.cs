@@ -1,0 +1,10 @@
+/// <summary>
+/// Namespace to encapsulate Message Objects.
+/// </summary>
+namespace GSN.Mail.Messages
+{
+    public interface IMessageBuilder
+    {
+        void set(Message msg);
+    }
+}

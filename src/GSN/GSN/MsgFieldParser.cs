@@ -1,0 +1,28 @@
+using System;
+
+namespace GSN.Mail.Messages
+{
+    static class MsgFieldParser
+    {
+        /// <summary>
+        /// Helper Static Class.
+        /// Parses the Body of the SMS Message and returns the Recepient or the Text.
+        /// </summary>
+        /// <param name="str"></param>
+        /// <param name="field"></param>
+        /// <returns></returns>
+        public static string parseField(String str, String field)
+        {
+            string retString = null;
+            int idx = -1;
+
+            idx = str.IndexOf(field);
+            if (idx >= 0)
+            {
+                idx += field.Length;
+                retString = str.Substring(idx + 1, str.IndexOf("\r\n", idx) - idx - 1);
+            }
+            return retString;
+        }
+    }
+}
