@@ -195,7 +195,8 @@ namespace GSN
             try
             {
                 System.Diagnostics.Process p = new System.Diagnostics.Process();
-                p.StartInfo.FileName = Path.GetDirectoryName(Application.ExecutablePath) + "\\GSNConf.exe";
+                p.StartInfo.FileName = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "GSNConf.exe");
+                p.StartInfo.UseShellExecute = false;
                 p.StartInfo.Arguments = parameters;
                 p.EnableRaisingEvents = true;
                 if (!waitForExit)

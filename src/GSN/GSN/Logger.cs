@@ -6,7 +6,7 @@ namespace GSN
     static class Logger
     {
         static StreamWriter sw = null;
-        public static string GSN_LOG_FILENAME = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + "\\" + "GSN.log";
+        public static string GSN_LOG_FILENAME = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), "GSN.log");
 
         public static bool isOn()
         {

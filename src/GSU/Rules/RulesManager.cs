@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using GSN.Config;
-using GSN.Config.Helpers;
+using GSN.Mail.Messages;
 
 namespace GSN.Rules
 {
@@ -44,6 +44,39 @@ namespace GSN.Rules
                 r.save(writer);
             }
             writer.WriteEndElement();
+        }
+    }
+
+    /// <summary>
+    /// Applies the Rules of the Configuration: loaded afresh at each applyGenRules().
+    /// </summary>
+    class RulesManager
+    {
+        private IRule[] rules;
+
+        public bool applyGenRules()
+        {
+            rules = RulesConfigManager.loadRules(GSNConfig.getRulesNodes());
+            if (rules == null)
+                return true;
+            foreach (IRule r in rules)
+            {
+                if (r is IGenRule && !((IGenRule)r).apply())
+                    return false;
+            }
+            return true;
+        }
+
+        public bool applyMsgRules(Message msg)
+        {
+            if (rules == null)
+                return true;
+            foreach (IRule r in rules)
+            {
+                if (r is IMsgRule && !((IMsgRule)r).apply(msg))
+                    return false;
+            }
+            return true;
         }
     }
 }

@@ -46,12 +46,13 @@ namespace GSN.Mail
             {
 
             }
+            string feed = GSNConfig.getConfigItem(GSNConfig.GSN_CONFIG_MAIL_FEED, "https://mail.google.com/mail/feed/atom");
             try
             {
-                checkFolder("https://mail.google.com/mail/feed/atom");
+                checkFolder(feed);
                 foreach (string label in labels)
                 {
-                    checkFolder("https://mail.google.com/mail/feed/atom/" + label);
+                    checkFolder(feed + "/" + label);
                 }
             }
             catch (Exception ex)

@@ -81,6 +81,28 @@ namespace GSN.Senders
 
         #region ISMSSender Members
 
+        void ISMSSender.start()
+        {
+            isAttached = false;
+            skypeClass = new Skype();
+            skypeClass.AttachmentStatus += new AttachmentStatusEventHandler(SkypeSMSSender_AttachmentStatus);
+            skypeClass.SmsMessageStatusChanged += new SmsMessageStatusChangedEventHandler(skypeClass_SmsMessageStatusChanged);
+            Logger.log("Skype Sender: Attaching...");
+            skypeClass.Attach(SKYPE_PROTOCOL_VERSION, false);
+
+            // Wait for Skype to Attach.
+            DateTime timeout = DateTime.Now.AddMinutes(1);
+            while (!isAttached)
+            {
+                if (DateTime.Now > timeout)
+                {
+                    throw new Exception("Skype Sender: Attach Timeout");
+                }
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(100);
+            }
+        }
+
         void ISMSSender.stop()
         {
         }

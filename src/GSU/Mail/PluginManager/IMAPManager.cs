@@ -17,7 +17,10 @@ namespace GSN.Mail
 		{
 			IMAPClient c = new IMAPClient();
 			c.connect(_server, _port);
-			return null;
+			c.login(_username, _password);
+			Message[] msgs = c.peek();
+			c.disconnect();
+			return msgs;
 		}
 		#endregion
 
