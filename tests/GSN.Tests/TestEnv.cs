@@ -64,7 +64,7 @@ namespace GSN.Tests
             File.WriteAllText(Path.Combine(dir, "passwd"), "gsn:{PLAIN}secret\n");
             File.WriteAllText(Path.Combine(dir, "dovecot.conf"), string.Format(
                 "protocols = pop3 imap\nlisten = 127.0.0.1\nbase_dir = {0}/run\nstate_dir = {0}/state\nlog_path = {0}/dovecot.log\n" +
-                "ssl = no\ndisable_plaintext_auth = no\nfirst_valid_uid = 0\nmail_location = maildir:{0}/Maildir\n" +
+                "ssl = no\ndisable_plaintext_auth = no\nfirst_valid_uid = 0\npop3_no_flag_updates = yes\nmail_location = maildir:{0}/Maildir\n" +
                 "passdb {{\n driver = passwd-file\n args = {0}/passwd\n}}\nuserdb {{\n driver = static\n args = uid=dovecot gid=dovecot home={0}\n}}\n" +
                 "service pop3-login {{\n inet_listener pop3 {{\n port = {1}\n }}\n}}\nservice imap-login {{\n inet_listener imap {{\n port = {2}\n }}\n}}\n",
                 dir, Pop3Port, ImapPort));
