@@ -175,7 +175,8 @@ namespace GSN
         {
             timer.Stop();
             this.timer_Tick(sender, e);
-            timer.Start();
+            if (notifyIcon.ContextMenu.MenuItems["Pause"].Text == "Pause")
+                timer.Start();
         }
 
         private void menu_onAbout(object sender, EventArgs e)
