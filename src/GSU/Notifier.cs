@@ -63,7 +63,7 @@ namespace GSN
                         //apply rules
                         if (!this.rulesManager.applyMsgRules(m))
                         {
-                            Logger.log("Message Rules Failed on Msg: " + m.messageId);
+                            Logger.log("Message Rules Failed on Msg: {0}", m.messageId);
                         }
                         else
                         {

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Xunit;
 
 namespace GSN.Tests
@@ -30,6 +31,16 @@ namespace GSN.Tests
             TestEnv.writeConfig(TestEnv.Gmail + TestEnv.Skype, "<Rule><Type>AllowedSendersRule</Type><Sender>ALICE@example.com</Sender></Rule>");
             notifier.notifyNewMessages();
             Assert.Equal("Skype SMS to +995555123456: Meeting at five\n", TestEnv.printed());
+        }
+
+        [Fact]
+        public void ErrorsAreLoggedAsTheyAre()
+        {
+            Logger.GSN_LOG_FILENAME = Path.Combine(Path.GetTempPath(), "GSN.Tests.log");
+            Logger.switchOn();
+            Utils.processError(new Exception("Magtifun Send Failed: {error}"));
+            Logger.switchOff();
+            Assert.Contains("Message: Magtifun Send Failed: {error}\r\n", File.ReadAllText(Logger.GSN_LOG_FILENAME));
         }
     }
 }

@@ -35,7 +35,7 @@ namespace GSN
 
         public static void logException(Exception e)
         {
-            log(String.Format("Message: {0}\r\nStack Trace: {1}", e.Message, e.StackTrace));
+            log("Message: {0}\r\nStack Trace: {1}", e.Message, e.StackTrace);
         }
         /// <summary>
         /// Logs Message to File.
