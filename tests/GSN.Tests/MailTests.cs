@@ -61,7 +61,8 @@ namespace GSN.Tests
             TestEnv.printed();
             new Message(new RawMessageBuilder(Dovecot.Mail)).send(skype);
             new Message(new RawMessageBuilder("Subject: Lunch\r\n\r\nSee you at noon.\r\n")).send(skype);
-            Assert.Equal("Skype SMS to +995555123456: Hello\n", TestEnv.printed());
+            new Message(new RawMessageBuilder("Subject: SMS\r\n\r\nRecipient: +995555123456\r\nText: Bye")).send(skype);
+            Assert.Equal("Skype SMS to +995555123456: Hello\nSkype SMS to +995555123456: Bye\n", TestEnv.printed());
         }
     }
 }

@@ -20,7 +20,8 @@ namespace GSN.Mail.Messages
             if (idx >= 0)
             {
                 idx += field.Length;
-                retString = str.Substring(idx + 1, str.IndexOf("\r\n", idx) - idx - 1);
+                int end = str.IndexOf("\r\n", idx);
+                retString = str.Substring(idx + 1, (end < 0 ? str.Length : end) - idx - 1);
             }
             return retString;
         }

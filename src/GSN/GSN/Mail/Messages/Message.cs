@@ -19,8 +19,8 @@ namespace GSN.Mail.Messages
 
         public void send(ISMSSender sender)
         {
-            string recipient = MsgFieldParser.parseField(body + "\r\n", "Recipient:");
-            string text = MsgFieldParser.parseField(body + "\r\n", "Text:");
+            string recipient = MsgFieldParser.parseField(body, "Recipient:");
+            string text = MsgFieldParser.parseField(body, "Text:");
             if (recipient == null || text == null)
             {
                 Logger.log("Message {0} has no Recipient or Text - Not Sent.", messageId);
