@@ -138,6 +138,7 @@ namespace GSN.Senders
                 {
                     break; // Error - Exit Loop
                 }
+                Application.DoEvents(); // Let the Status Changed Event run.
             }
 
             // Clean Up.
