@@ -8,11 +8,20 @@ namespace GSN.Tests
 {
     public class MailTests : IClassFixture<Dovecot>
     {
-        static Message[] read(int provider, int port)
+        private Dovecot dovecot;
+
+        public MailTests(Dovecot dovecot)
+        {
+            this.dovecot = dovecot;
+        }
+
+        Message[] read(int provider, int port)
         {
             TestEnv.writeConfig("<Mail><Provider>" + provider + "</Provider><Username>gsn</Username><Password>" + TestEnv.Password +
-                "</Password><Server>127.0.0.1</Server><Port>" + port + "</Port></Mail>");
-            return MailManagerFactory.getMailManager().getData();
+                "</Password><Server>localhost</Server><Port>" + port + "</Port></Mail>");
+            Message[] msgs = MailManagerFactory.getMailManager().getData();
+            Assert.Contains(", TLS,", dovecot.lastLogin());
+            return msgs;
         }
 
         static void assertSeeded(Message[] msgs)

@@ -19,6 +19,11 @@ namespace GSN.Mail
             {
                 throw new Exception("IMAP Error: " + greeting);
             }
+            if (command("CAPABILITY", null).Exists(line => line.Contains(" STARTTLS")))
+            {
+                command("STARTTLS", null);
+                startTls(server);
+            }
         }
 
         public void login(string username, string password)

@@ -1,16 +1,17 @@
 using System.IO;
+using System.Net.Security;
 using System.Net.Sockets;
 using System.Text;
 
 namespace GSN.Mail
 {
     /// <summary>
-    /// A Line Based Mail Protocol Connection (POP3, IMAP) over plain TCP.
+    /// A Line Based Mail Protocol Connection (POP3, IMAP) over TCP, turned to TLS where the Server offers it.
     /// </summary>
     abstract class MailClient
     {
         private TcpClient client;
-        private NetworkStream output;
+        private Stream output;
         private BufferedStream input;
 
         protected string open(string server, int port)
@@ -19,6 +20,17 @@ namespace GSN.Mail
             output = client.GetStream();
             input = new BufferedStream(output);
             return readLine();
+        }
+
+        /// <summary>
+        /// Turns the Connection to TLS (after STARTTLS or STLS), checking the Server's Certificate.
+        /// </summary>
+        protected void startTls(string server)
+        {
+            SslStream tls = new SslStream(client.GetStream());
+            tls.AuthenticateAsClient(server);
+            output = tls;
+            input = new BufferedStream(tls);
         }
 
         protected void close()

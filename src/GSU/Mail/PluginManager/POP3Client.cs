@@ -13,6 +13,19 @@ namespace GSN.Mail
         public void connect(string server, int port)
         {
             check(open(server, port));
+            writeLine("CAPA");
+            bool stls = false;
+            if (readLine().StartsWith("+OK"))
+            {
+                string line;
+                while ((line = readLine()) != ".")
+                    stls |= line == "STLS";
+            }
+            if (stls)
+            {
+                command("STLS");
+                startTls(server);
+            }
         }
 
         public void login(string username, string password)
