@@ -55,7 +55,7 @@ namespace GSN
                 msg = String.Format("{0} {1} - {2}", DateTime.Now.ToShortDateString(), DateTime.Now.ToString("HH:mm:ss"),
                     String.Format(s, args));
                 sw.WriteLine(msg);
-                // Don?t Forget to Flush !!!
+                // Don't Forget to Flush !!!
                 sw.Flush();
             }
 

@@ -14,9 +14,7 @@ namespace GSN.Mail.Messages
         public static string parseField(String str, String field)
         {
             string retString = null;
-            int idx = -1;
-
-            idx = str.IndexOf(field);
+            int idx = str.IndexOf(field);
             if (idx >= 0)
             {
                 idx += field.Length;

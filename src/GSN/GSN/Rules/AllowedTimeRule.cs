@@ -75,9 +75,9 @@ namespace GSN.Rules
 
             // Build DateTime vars from Date and Time.
             DateTime now = DateTime.Now;
-            DateTime nowTime = now - now.TimeOfDay;
-            DateTime fromTimeDt = nowTime + fromTime.Value;
-            DateTime toTimeDt = nowTime + toTime.Value;
+            DateTime today = now - now.TimeOfDay;
+            DateTime fromTimeDt = today + fromTime.Value;
+            DateTime toTimeDt = today + toTime.Value;
 
             Logger.log("AllowedTimeRule: FromTime: {0} ToTime: {1} Now: {2}", fromTimeDt.ToString(), toTimeDt.ToString(), now.ToString());
 
